@@ -1,0 +1,9 @@
+namespace UMod.Scripting.Security
+{
+    /// <summary>
+    /// Declares no members, and with no modifier it is internal.
+    /// </summary>
+    class SecurityAction
+    {
+    }
+}
