@@ -129,12 +129,10 @@ namespace UMod
         {
             ModHost host = ModHost.CreateNewHost();
 
-            // Loading starts before the handlers below are attached, so events raised during this
-            // call do not reach the global OnModLoadComplete or OnModLoadProgress.
-            host.LoadMod(path);
-
             host.OnModLoadComplete += (ModLoadCompleteArgs args) => ModEvent.Invoke(OnModLoadComplete, host, args);
             host.OnModLoadProgress += (ModLoadProgressArgs args) => ModEvent.Invoke(OnModLoadProgress, host, args);
+
+            host.LoadMod(path);
 
             return host;
         }

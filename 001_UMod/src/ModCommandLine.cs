@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UMod.Exceptions;
+using UMod.Settings;
 using UMod.Shared;
 using UnityEngine;
 

@@ -99,6 +99,16 @@ namespace UMod.Assets
 			}));
 		}
 
+		public T Load<T>(bool allowCaching = true) where T : UnityEngine.Object
+		{
+			return Load(allowCaching) as T;
+		}
+
+		public void LoadAsync<T>(Action<T> callback, bool allowCaching = true) where T : UnityEngine.Object
+		{
+			LoadAsync((UnityEngine.Object result) => callback(result as T), allowCaching);
+		}
+
 		/// <summary>
 		/// Both overloads go through AssetObject, so the first call loads and caches the asset
 		/// synchronously.
@@ -111,6 +121,16 @@ namespace UMod.Assets
 		public UnityEngine.Object Instantiate(Vector3 position, Quaternion rotation)
 		{
 			return UnityEngine.Object.Instantiate(AssetObject, position, rotation);
+		}
+
+		public T Instantiate<T>() where T : UnityEngine.Object
+		{
+			return Instantiate() as T;
+		}
+
+		public T Instantiate<T>(Vector3 position, Quaternion rotation) where T : UnityEngine.Object
+		{
+			return Instantiate(position, rotation) as T;
 		}
 
 		private IEnumerator LoadAsyncRoutine<T>(string name, Action<T> callback) where T : UnityEngine.Object

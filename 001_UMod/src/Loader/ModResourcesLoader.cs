@@ -73,7 +73,7 @@ namespace UMod.Loader
 			Log.Message(this, "Successfully loaded core mod bundle");
 
 			// Mods without scenes end here, with Scenes left unset.
-			if ((modInfo.GetModContentMask() & ModInfo.ModContentMask.Scenes) != 0)
+			if ((modInfo.GetModContentMask() & ModContent.Scenes) != 0)
 			{
 				Log.Message(this, "The mod contains scene data, additional loading is required");
 

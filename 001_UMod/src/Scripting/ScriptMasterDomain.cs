@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 using UMod.Shared;
 using UMod.Interface;
@@ -11,7 +12,26 @@ namespace UMod.Scripting
 	internal static class ScriptMasterDomain
 	{
 		// Active domain instances
-		private static Dictionary<ModIdentity, ScriptDomain> domains;
+		private static Dictionary<ModIdentity, ScriptDomain> domains = new Dictionary<ModIdentity, ScriptDomain>();
+
+		// Links mod objects to their scripts, and lets the runtime find loaded script assemblies by name
+		static ScriptMasterDomain()
+		{
+			TypeReference.onLinkRequest = OnLinkRequest;
+			AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
+		}
+
+		// Resolves an assembly name to an assembly that a script domain has loaded
+		private static Assembly OnAssemblyResolve( object sender, ResolveEventArgs args )
+		{
+			string name = new AssemblyName( args.Name ).Name;
+			foreach ( ScriptDomain domain in domains.Values )
+				foreach ( ScriptAssembly assembly in domain.Assemblies )
+					if ( assembly.RawAssembly.GetName().Name == name )
+						return assembly.RawAssembly;
+
+			return null;
+		}
 
 		// All currently active domains
 		public static IEnumerable<ScriptDomain> AllDomains

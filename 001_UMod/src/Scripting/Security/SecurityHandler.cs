@@ -1,7 +1,7 @@
 using UMod.Shared;
 using UMod.Interface;
 using UMod.Settings;
-using UMod.Asset;
+using UMod.Assets;
 
 using UnityEngine;
 

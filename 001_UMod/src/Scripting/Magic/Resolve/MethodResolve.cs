@@ -57,7 +57,7 @@ namespace UMod.Scripting.Magic.Resolve
 
         private void MatchArgumentsOrThrow(MethodInfo method, params object[] values)
         {
-            Type[] args = method.GetGenericArguments();
+            ParameterInfo[] args = method.GetParameters();
             if(values == null && args == null)
             {
                 return;
