@@ -10,13 +10,11 @@ namespace UMod
     /// </summary>
     public sealed class ModPath
     {
-        private readonly string path;
         private readonly Uri folder;
         private readonly ModPathError error;
 
         public ModPath(string path)
         {
-            this.path = path;
             error = Validate(path, out folder);
             if (error == ModPathError.NoError)
             {
@@ -60,11 +58,6 @@ namespace UMod
             {
                 return new Uri(folder, Uri.EscapeDataString(ModFiles.GetDataFileForMod(ModName)));
             }
-        }
-
-        public override string ToString()
-        {
-            return path;
         }
 
         private static ModPathError Validate(string path, out Uri folder)
