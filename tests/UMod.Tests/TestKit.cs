@@ -42,7 +42,8 @@ namespace UMod.Tests
 		// Runs frames, as a game would, until the condition holds
 		protected static void RunUntil(Func<bool> done)
 		{
-			for (int frame = 0; frame < 1000 && !done(); frame++)
+			DateTime deadline = DateTime.Now.AddSeconds(10);
+			while (!done() && DateTime.Now < deadline)
 			{
 				EngineLoop.AdvanceFrame();
 				Thread.Sleep(1);
