@@ -118,7 +118,7 @@ namespace UnityEngine
 	{
 		private readonly float x, y, z, w;
 
-		public Quaternion(float x, float y, float z, float w)
+		private Quaternion(float x, float y, float z, float w)
 		{
 			this.x = x;
 			this.y = y;
