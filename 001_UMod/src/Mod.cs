@@ -202,9 +202,10 @@ namespace UMod
         {
             foreach (ModHost host in ModHost.AllModHosts)
             {
-                // Every host's ScriptDomain is used with no null check, so a host without a script
-                // domain makes this throw.
-                host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName);
+                if (host.IsModLoaded)
+                {
+                    host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName);
+                }
             }
         }
 
@@ -222,7 +223,10 @@ namespace UMod
             {
                 // The single argument is wrapped in an array, so a null arg is delivered as one
                 // null argument rather than as no arguments.
-                host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName, new object[] { arg });
+                if (host.IsModLoaded)
+                {
+                    host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName, new object[] { arg });
+                }
             }
         }
 
@@ -238,7 +242,10 @@ namespace UMod
         {
             foreach (ModHost host in ModHost.AllModHosts)
             {
-                host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName, args);
+                if (host.IsModLoaded)
+                {
+                    host.ScriptDomain.ExecutionContext.BroadcastMessage(methodName, args);
+                }
             }
         }
 

@@ -81,6 +81,8 @@ namespace UMod.Tests
 		[Fact]
 		public void BroadcastsReachEveryScriptThatDeclaresTheMethod()
 		{
+			ModHost failed;
+			Assert.Equal(ModLoadError.UModVersionIncompatibility, Load(ModFolder.Write(root, ModFolder.Info("Newer", core: "2.0.1"), ModFolder.Assets()), out failed).ErrorStatus);
 			LoadOrFail(ModFolder.WriteScripted(root));
 			dynamic script = Script("CountingScript"), behaviour = Script("CountingBehaviour");
 
