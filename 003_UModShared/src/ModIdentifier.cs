@@ -60,8 +60,8 @@ namespace UMod.Shared
 		/// </summary>
 		public ModIdentifier(string friendlyIdentifier)
 		{
-			// The friendly string must have at least identifierLength characters, otherwise
-			// indexing throws; only the first 8 characters are kept, each truncated to a byte.
+			// Only the first 8 characters are kept, each truncated to a byte; a shorter string
+			// leaves the remaining bytes zero.
 			identifier 				= GetIdentifier(friendlyIdentifier);
 			this.friendlyIdentifier	= friendlyIdentifier;
 		}
@@ -103,9 +103,8 @@ namespace UMod.Shared
 		/// </summary>
 		public override int GetHashCode()
 		{
-			// This hashes the array reference, not its contents, so two equal identifiers can give
-			// different hash codes and may be missed in hashed collections.
-			return identifier.GetHashCode();
+			// Hashes the same 8 bytes that Equals compares, so equal identifiers hash alike.
+			return BitConverter.ToInt64(identifier, 0).GetHashCode();
 		}
 
 		/// <summary>
@@ -135,7 +134,7 @@ namespace UMod.Shared
 			char[] friendlyIdentifierCharArray 		= value.ToCharArray();
 			byte[] bytes							= new byte[identifierLength];
 
-			for (int i = 0; i < identifierLength; i++)
+			for (int i = 0; i < identifierLength && i < friendlyIdentifierCharArray.Length; i++)
 			{
 				bytes[i] = (byte)friendlyIdentifierCharArray[i];
 			}

@@ -47,15 +47,15 @@ namespace UMod.Shared
 		/// </summary>
 		public static ModObjectIdentifier GenerateUnique()
 		{
-			// Each half lies in 0..int.MaxValue-1 and is widened before the OR, so the result is a
-			// non-negative value below 2^31.
+			// Each half lies in 0..int.MaxValue-1; the high half is shifted into the upper 32 bits,
+			// so the result is a non-negative 63-bit value.
 			long hash = -1;
 			do 
 			{
 				//These are 'positive 32-bit ints'
 				int hashMSB				= UnityEngine.Random.Range(0, int.MaxValue);
 				int hashLSB				= UnityEngine.Random.Range(0, int.MaxValue);
-				hash					= hashMSB | hashLSB;
+				hash					= ((long)hashMSB << 32) | (uint)hashLSB;
 				
 				// The do-while retries until the hash has not been handed out during this process;
 				// usedHashes is static and never cleared.

@@ -29,9 +29,10 @@ namespace UMod.Shared
 		
 		void Awake()
 		{
-			// Awake runs inside AddComponent, so created listeners are notified before
-			// AssociateObject assigns the identity fields.
-			ModEvent.Invoke(OnModObjectCreated, this);
+			// Awake runs inside AddComponent, before AssociateObject assigns the identity fields,
+			// so only a copy of an identified object is announced here.
+			if (objectIdentifier.Hash != 0)
+				ModEvent.Invoke(OnModObjectCreated, this);
 		}
 		
 		void OnDestroy()
@@ -60,6 +61,7 @@ namespace UMod.Shared
 			info.ModIdentity.ModVersion						= ModIdentity.MasterIdentity.ModVersion;
 			info.ModIdentity.ModIdentifier					= ModIdentity.MasterIdentity.ModIdentifier;
 			info.objectIdentifier							= ModObjectIdentifier.GenerateUnique();
+			ModEvent.Invoke(OnModObjectCreated, info);
 			
 			return info;
 		}

@@ -88,7 +88,7 @@ namespace UMod.Tests
 		public void ObjectsGetTheMasterIdentityAndAUniqueId()
 		{
 			List<string> events = new List<string>();
-			Action<ModObjectIdentity> created = id => events.Add("created " + id.name), destroyed = id => events.Add("destroyed " + id.name);
+			Action<ModObjectIdentity> created = id => events.Add("created " + id.name + " of " + id.ModIdentity.ModName), destroyed = id => events.Add("destroyed " + id.name);
 			ModObjectIdentity.OnModObjectCreated += created;
 			ModObjectIdentity.OnModObjectDestroyed += destroyed;
 			try
@@ -102,6 +102,7 @@ namespace UMod.Tests
 				Assert.Null(ModObjectIdentity.AssociateObject(null));
 				Assert.Equal(new ModIdentity("Forest", "0.9.1", ModFolder.Identifier), a.ModIdentity);
 				Assert.NotEqual(a.ObjectIdentity, b.ObjectIdentity);
+				Assert.True(a.ObjectIdentity.Hash > int.MaxValue);
 				Assert.Same(b, ModObjectIdentity.FindWithIdentifier(b.ObjectIdentity));
 
 				UnityEngine.Object.Destroy(first);
@@ -113,7 +114,7 @@ namespace UMod.Tests
 				ModObjectIdentity.OnModObjectCreated -= created;
 				ModObjectIdentity.OnModObjectDestroyed -= destroyed;
 			}
-			Assert.Equal(new[] { "created First", "created Second", "destroyed First" }, events);
+			Assert.Equal(new[] { "created First of Forest", "created Second of Forest", "destroyed First" }, events);
 		}
 
 		[Fact]
@@ -144,7 +145,8 @@ namespace UMod.Tests
 			Assert.Equal("PUBLISHR", new ModIdentifier((byte[])id).FriendlyIdentifier);
 			Assert.True(new ModIdentifier(new byte[3]) == new ModIdentifier());
 			Assert.False(id == null);
-			Assert.Throws<IndexOutOfRangeException>(() => new ModIdentifier("SHORT"));
+			Assert.Equal(Encoding.ASCII.GetBytes("SHORT\0\0\0"), (byte[])new ModIdentifier("SHORT"));
+			Assert.Contains(new ModIdentifier(Encoding.ASCII.GetBytes("PUBLISHR")), new HashSet<ModIdentifier> { id });
 		}
 
 		[Fact]
