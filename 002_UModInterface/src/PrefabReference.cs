@@ -36,8 +36,9 @@ namespace UMod.Interface
         /// <returns></returns>
         public T Instantiate()
         {
-            // Goes by linkName alone, not by the serialized prefab field, so the assets service
-            // must know an asset of that name.
+            // Goes by the name of the assigned prefab, so the assets service must know an asset
+            // of that name.
+            OnValidate();
             return ModAssets.Instantiate<T>(linkName);
         }
 
@@ -51,6 +52,7 @@ namespace UMod.Interface
         {
             // Uses the same name lookup as the parameterless overload but places the instance at
             // the given pose.
+            OnValidate();
             return ModAssets.Instantiate<T>(linkName, position, rotation);
         }
 
@@ -66,8 +68,8 @@ namespace UMod.Interface
         // If a prefab value has been supplied, resolve the name
         private void OnValidate()
         {
-            // Runs in the editor when values change; linkName is not marked for serialization, so
-            // it holds the prefab name only while this object lives.
+            // Runs before each instantiate, since this plain class gets no editor call and linkName
+            // is not marked for serialization.
             if (prefab != null)
             {
                 linkName = prefab.name;

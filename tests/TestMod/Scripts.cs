@@ -40,6 +40,8 @@ namespace TestMod
 	{
 		public int health;
 		public string title;
+		public Stats next;
+		public int[] marks;
 	}
 
 	// A script that the build tool saves onto a mod object and the runtime relinks
@@ -51,5 +53,7 @@ namespace TestMod
 		public float[] weights;
 		public Material material;
 		public Stats stats;
+		public Stats[] squad;
+		public PrefabReference<TextAsset> icon;
 	}
 }

@@ -123,6 +123,12 @@ namespace UMod.Tests
 			stats.health = 40;
 			stats.title = "sturdy";
 			script.stats = stats;
+			dynamic squad = Array.CreateInstance(stats.GetType(), 2);
+			squad[0] = Activator.CreateInstance(stats.GetType());
+			script.squad = squad;
+			dynamic icon = Activator.CreateInstance(component.GetType().GetField("icon").FieldType);
+			((object)icon).GetType().GetField("prefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icon, host.Assets.Load<TextAsset>("stone"));
+			script.icon = icon;
 			LinkBehaviour.CreateLink(component, false).Serialize(component);
 			UnityEngine.Object.Destroy(component);
 			Frames(1);
@@ -140,6 +146,10 @@ namespace UMod.Tests
 			Assert.NotSame(stats, relinked.stats);
 			Assert.Equal(40, (int)relinked.stats.health);
 			Assert.Equal("sturdy", (string)relinked.stats.title);
+			Assert.Null(relinked.stats.next);
+			Assert.Equal(2, relinked.squad.Length);
+			Assert.Null(relinked.squad[1]);
+			Assert.Equal("stone(Clone)", ((TextAsset)relinked.icon.Instantiate()).name);
 			Assert.NotNull(((ModScriptBehaviour)relinked).ModHost);
 			Assert.Null(crate.GetComponent<LinkBehaviour>());
 		}

@@ -49,6 +49,13 @@ namespace UMod.Interface.Link
             // Get the field value and reference
             var fieldValue = field.GetValue(instance);
 
+            // has to be valid
+            if (fieldValue == null)
+            {
+                // Undefined
+                return;
+            }
+
             // Note the element reference
             elementReference = new TypeReference(
                 field.FieldType.GetElementType());

@@ -42,6 +42,13 @@ namespace UMod.Interface.Link
             // Get the field value and reference
             var fieldValue = field.GetValue(instance);
 
+            // has to be valid
+            if (fieldValue == null)
+            {
+                // Undefined
+                return;
+            }
+
             // Note the type
             reference = new TypeReference(
                 fieldValue.GetType());
@@ -57,7 +64,7 @@ namespace UMod.Interface.Link
             {
                 // Create a member container
                 var container = LinkMember.CreateForType(link, 
-                    member.GetValue(fieldValue).GetType());
+                    member.GetValue(fieldValue)?.GetType() ?? member.FieldType);
 
                 // Not null?
                 if (container != null)
@@ -95,12 +102,18 @@ namespace UMod.Interface.Link
             // get the element
             var element = array.GetValue(index);
 
+            // A null element is left undefined, and stays null when rebuilt
+            if (element == null)
+            {
+                return;
+            }
+
             // For every serializable member
             foreach (var member in reflector.Reflect(array.GetType().GetElementType()))
             {
                 // Create a member container
                 var container = LinkMember.CreateForType(link,
-                    member.GetValue(element).GetType());
+                    member.GetValue(element)?.GetType() ?? member.FieldType);
 
                 // Not null?
                 if (container != null)
