@@ -20,9 +20,10 @@ namespace UMod
         {
             get
             {
-                // Every getter calls Parse, and after the first parse that raises OnModCommandLine
-                // again for every path. Reading a property therefore fires the event.
-                Parse();
+                // Every getter parses only when nothing was parsed yet, so reading a property
+                // does not raise OnModCommandLine again.
+                if (!preparsed)
+                    Parse();
                 return paths.Length > 0;
             }
         }
@@ -34,7 +35,8 @@ namespace UMod
         {
             get
             {
-                Parse();
+                if (!preparsed)
+                    Parse();
                 if (paths.Length == 0)
                 {
                     return null;
@@ -51,7 +53,8 @@ namespace UMod
         {
             get
             {
-                Parse();
+                if (!preparsed)
+                    Parse();
                 foreach (ModPath path in paths)
                 {
                     yield return path;

@@ -277,8 +277,8 @@ namespace UMod
 
         /// <summary>
         /// Both files are downloaded and parsed into memory before anything is written. A missing
-        /// file therefore leaves no folder behind, but a parse exception thrown after the folder is
-        /// created leaves an empty one.
+        /// file therefore leaves no folder behind, but files that fail to parse after the folder is
+        /// created leave an empty one.
         /// </summary>
         private static System.Collections.IEnumerator InstallRoutine(ModPath path)
         {
@@ -322,26 +322,34 @@ namespace UMod
             ModInfo descriptor = null;
             ModResources resource = null;
 
-            using (BinaryReader reader = new BinaryReader(new MemoryStream(modFileBytes)))
+            try
             {
-                descriptor = new ModInfo(reader);
-            }
+                using (BinaryReader reader = new BinaryReader(new MemoryStream(modFileBytes)))
+                {
+                    descriptor = new ModInfo(reader);
+                }
 
-            using (BinaryReader reader = new BinaryReader(new MemoryStream(resourceFileBytes)))
+                using (BinaryReader reader = new BinaryReader(new MemoryStream(resourceFileBytes)))
+                {
+                    resource = new ModResources(reader);
+                }
+            }
+            catch (Exception)
             {
-                resource = new ModResources(reader);
+                Log.Error(typeof(ModDirectory), "Failed to install the specified mod because its files are not valid mod files");
+                ModEvent.Invoke(OnModInstallFailed, path);
+                yield break;
             }
 
             string descriptorName = ModFiles.GetFileForMod(path.ModName);
-            // OpenWrite does not truncate, so overwriting a longer existing file keeps its
-            // trailing bytes.
-            using (BinaryWriter writer = new BinaryWriter(File.OpenWrite(Path.Combine(directory.FullName, descriptorName))))
+            // Create truncates, so no trailing bytes of a longer existing file are kept.
+            using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(directory.FullName, descriptorName))))
             {
                 descriptor.Serialize(writer);
             }
 
             string dataName = ModFiles.GetDataFileForMod(path.ModName);
-            using (BinaryWriter writer = new BinaryWriter(File.OpenWrite(Path.Combine(directory.FullName, dataName))))
+            using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(directory.FullName, dataName))))
             {
                 resource.Serialize(writer);
             }

@@ -38,7 +38,11 @@ namespace UMod.Tests
 			try
 			{
 				ModHost host;
-				ModLoadCompleteArgs result = Load(ModFolder.WriteScripted(root), out host);
+				ModLoadCompleteArgs result;
+				string folder = ModFolder.WriteScripted(root);
+				// Another program reading the mod's files does not stop the load
+				using (File.OpenRead(Path.Combine(folder, ModFiles.GetDataFileForMod(ModFolder.Name))))
+					result = Load(folder, out host);
 
 				Assert.True(result.IsLoaded, result.ToString());
 				Assert.Equal(new[] { result }, global);
@@ -108,7 +112,7 @@ namespace UMod.Tests
 				Assert.True(ModCommandLine.HasMods);
 				Assert.Equal(ModFolder.Name, ModCommandLine.SingleMod.ModName);
 				Assert.Equal(2, ModCommandLine.AllMods.Count());
-				Assert.Contains(ModFolder.Name, announced);
+				Assert.Equal(new[] { ModFolder.Name, "" }, announced);
 
 				Mod.Initialize(true);
 				RunUntil(() => Mod.RunningModCount == 1);
@@ -294,7 +298,11 @@ namespace UMod.Tests
 			ModFolder.Write(source, ModFolder.Info(), ModFolder.Assets());
 			ModFolder.Write(source, ModFolder.Info("Remote"), ModFolder.Assets());
 			Directory.CreateDirectory(Path.Combine(source, "Broken"));
+			File.WriteAllBytes(Path.Combine(ModFolder.Write(source, ModFolder.Info("Corrupt"), ModFolder.Assets()), ModFiles.GetFileForMod("Corrupt")), new byte[] { 1, 2, 3 });
 			ModDirectory.DirectoryLocation = Directory.CreateDirectory(Path.Combine(root, "Mods")).FullName;
+			string resources = ModFiles.GetDataFileForMod(ModFolder.Name);
+			// A longer file left behind in the mod's folder is replaced whole
+			File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(ModDirectory.DirectoryLocation, ModFolder.Name)).FullName, resources), new byte[100000]);
 
 			List<string> events = new List<string>();
 			int progress = 0;
@@ -315,6 +323,8 @@ namespace UMod.Tests
 				}
 				ModDirectory.InstallMod(Path.Combine(source, "Broken"));
 				RunUntil(() => events.Count == 3);
+				ModDirectory.InstallMod(Path.Combine(source, "Corrupt"));
+				RunUntil(() => events.Count == 4);
 			}
 			finally
 			{
@@ -323,10 +333,9 @@ namespace UMod.Tests
 				ModDirectory.OnModInstallProgress -= onProgress;
 			}
 
-			Assert.Equal(new[] { "installed TestMod", "installed Remote", "failed Broken" }, events);
+			Assert.Equal(new[] { "installed TestMod", "installed Remote", "failed Broken", "failed Corrupt" }, events);
 			Assert.True(progress > 0);
 			Assert.Equal(new[] { "Remote", ModFolder.Name }, ModDirectory.GetModNames().OrderBy(n => n));
-			string resources = ModFiles.GetDataFileForMod(ModFolder.Name);
 			Assert.Equal(File.ReadAllBytes(Path.Combine(source, ModFolder.Name, resources)), File.ReadAllBytes(Path.Combine(ModDirectory.DirectoryLocation, ModFolder.Name, resources)));
 			Assert.Throws<InvalidOperationException>(() => ModDirectory.InstallMod(Path.Combine(source, ModFolder.Name)));
 		}

@@ -10,6 +10,7 @@ namespace UMod.Tests
 	public class Hero : MonoBehaviour
 	{
 		[ModField] public int health = 10;
+		[ModField] private int mana = 3;
 		public int secret = 7;
 		[ModProperty] public string Title { get; set; } = "knight";
 		[ModProperty] public int Level { get { return 3; } }
@@ -21,6 +22,7 @@ namespace UMod.Tests
 	public class Door : MonoBehaviour
 	{
 		public bool open;
+		public int Knocks { get; private set; }
 		public void Open() { open = true; }
 	}
 
@@ -52,6 +54,7 @@ namespace UMod.Tests
 			Assert.Equal(5, scripts.InvokeReturn<int>("Hero.Add", 2, 3));
 			scripts.Invoke("Player.Hero.Heal");
 			Assert.Equal(100, scripts.Field["health"]);
+			Assert.Equal(3, scripts.Field["Hero.mana"]);
 		}
 
 		[Fact]
@@ -67,6 +70,8 @@ namespace UMod.Tests
 			Assert.Throws<ModSecurityException>(() => scripts.Field["Hero.secret"]);
 			scripts.Invoke("Door.Open");
 			Assert.True(game.GetComponent<Door>().open);
+			Assert.Equal(0, scripts.Property["Door.Knocks"]);
+			Assert.Throws<ModSecurityException>(() => scripts.Property["Door.Knocks"] = 4);
 			Assert.Throws<ModReflectionException>(() => scripts.Property["Hero.Level"] = 4);
 			Assert.Throws<ModReflectionException>(() => scripts.InvokeReturn("Hero.Add", 2));
 			Assert.Null(scripts.Field["Nobody.health"]);

@@ -5,6 +5,7 @@ using System.Security;
 using UMod.Interface;
 using UMod.Interface.Link;
 using UMod.Scripting;
+using UMod.Scripting.Security;
 using UMod.Settings;
 using UMod.Shared;
 using UnityEngine;
@@ -53,16 +54,20 @@ namespace UMod.Tests
 			Assert.Null(Script("CountingScript"));
 			domain.LoadAndActivateAssemblyFromResources("TestMod");
 			Assert.NotNull(Script("CountingScript"));
-			Assert.Equal("System.Xml", domain.LoadAssembly(new AssemblyName("System.Xml")).RawAssembly.GetName().Name);
+			string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
+			Assert.Equal("System.Xml", domain.LoadAssembly(new AssemblyName("System.Xml") { CodeBase = Path.Combine(runtime, "System.Xml.dll") }).RawAssembly.GetName().Name);
 			Assert.Equal(4, domain.Assemblies.Length);
 
 			byte[] unsafeAssembly = ModFolder.AssemblyBytes("UnsafeMod");
 			Assert.False(domain.SecurityCheckAssembly(unsafeAssembly));
 			Assert.Throws<SecurityException>(() => domain.LoadAssembly(unsafeAssembly));
+			Assert.Throws<SecurityException>(() => domain.LoadAssembly(new AssemblyName("System.IO.Compression.ZipFile") { CodeBase = Path.Combine(runtime, "System.IO.Compression.ZipFile.dll") }));
 			ScriptAssembly refused;
 			Assert.False(domain.TryLoadAndActivateAssembly(unsafeAssembly, out refused));
 			Assert.Null(refused);
 			Assert.Equal(4, domain.Assemblies.Length);
+			UModSettings.Active.security.restrictions.Add(new NamespaceRestriction("System.Runtime"));
+			Assert.False(domain.SecurityCheckAssembly(File.ReadAllBytes(file)));
 
 			UModSettings.Active.security.performSecurityChecks = false;
 			Assert.NotNull(domain.LoadAssembly(unsafeAssembly));

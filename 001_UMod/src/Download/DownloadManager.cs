@@ -81,6 +81,12 @@ namespace UMod.Download
 
 		private void ResetState()
 		{
+			// A stream still running from an earlier call no longer reports here
+			if (stream != null)
+			{
+				stream.OnDownloadEnd -= onStreamHandlerComplete;
+				stream.OnDownloadProgress -= onStreamHandlerProgress;
+			}
 			stream = null;
 			Result = null;
 			ResultCode = DownloadStatus.Unknown;

@@ -30,7 +30,7 @@ namespace UMod.Download
 				return;
 			}
 
-			using (var reader = new BinaryReader(File.Open(url.LocalPath, FileMode.Open)))
+			using (var reader = new BinaryReader(File.Open(url.LocalPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 			{
 				// The cast to int limits the readable file size to int.MaxValue bytes.
 				var bytes = reader.ReadBytes((int)reader.BaseStream.Length);

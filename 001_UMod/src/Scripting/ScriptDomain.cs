@@ -92,8 +92,13 @@ namespace UMod.Scripting
 		// Loads an assembly based on the given assembly name reference
 		public ScriptAssembly LoadAssembly( AssemblyName name )
 		{
-			// This path runs no security check; the runtime resolves the name itself.
+			// The check reads the file at the name's CodeBase before Load, so a rejected or
+			// unreadable assembly never enters the domain.
 			this.CheckDisposed();
+
+			// Check security
+			if ( ModSettings<UModSettings>.Active.security.performSecurityChecks )
+				this.SecurityCheckAssembly( name, true );
 
 			// Attempt to load the assembly
 			Assembly assembly = sandbox.Load( name );

@@ -72,9 +72,9 @@ namespace UMod.Scripting.Magic
 
                 if (results.HasMemberName)
                 {
-                    // GetMember with default flags sees public members only. A member that is only
-                    // non-public never reaches ProcessType.
-                    if (script.GetType().GetMember(results.TargetMember).Length == 0)
+                    // ProcessType's flags let non-public members match too; exposure is checked
+                    // at resolve time.
+                    if (ProcessType(script.GetType()).Length == 0)
                     {
                         Debug.Log("Member name does not match");
                         continue;

@@ -109,12 +109,15 @@ namespace UMod.Scripting.Runtime
 
         public void Update()
         {
-            foreach (ScriptProxy behaviour in scripts)
+            // The snapshot is iterated, so a script added or removed during an update does not
+            // break the loop.
+            foreach (ScriptProxy behaviour in proxies)
                 SafeCallOnUpdate(behaviour);
         }
 
         public void OnDestroy()
         {
+            ScriptProxy.OnWillDispose -= RemoveScript;
             RemoveScripts();
         }
 

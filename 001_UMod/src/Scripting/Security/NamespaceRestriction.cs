@@ -62,14 +62,18 @@ namespace UMod.Scripting.Security
             if (string.IsNullOrEmpty(namespaceName))
                 return true;
 
-            // Only types referenced from other modules are scanned. The match is exact and
-            // case-sensitive, so "System.IO" does not catch "System.IO.Compression".
+            // Only types referenced from other modules are scanned. The match is case-sensitive and
+            // takes child namespaces too, so "System.IO" also catches "System.IO.Compression". A
+            // nested type is matched by the namespace of its outermost declaring type.
             foreach (TypeReference reference in module.GetTypeReferences())
             {
-                string name = reference.Namespace;
+                TypeReference outer = reference;
+                while (outer.DeclaringType != null)
+                    outer = outer.DeclaringType;
+                string name = outer.Namespace;
 
                 // The first match stops the scan.
-                if (string.Compare(namespaceName, name) == 0)
+                if (string.Compare(namespaceName, name) == 0 || name.StartsWith(namespaceName + ".", StringComparison.Ordinal))
                     return false;
             }
             return true;

@@ -57,7 +57,8 @@ namespace UMod.Scripting.Magic.Resolve
         /// This call succeeds silently
         /// </summary>
         /// <param name="info">The magic field</param>
-        public static void ValidateExposedType(PropertyInfo info)
+        /// <param name="write">Whether the property is to be set rather than read</param>
+        public static void ValidateExposedType(PropertyInfo info, bool write)
         {
             bool passed = false;
             ModClassAttribute clazzInfo = ValidateExposedClass(info);
@@ -65,11 +66,15 @@ namespace UMod.Scripting.Magic.Resolve
             // be checked.
             MethodInfo getter = info.GetGetMethod(true);
             MethodInfo setter = info.GetSetMethod(true);
+            // Only the accessor that is used is checked, where the property has it.
+            if (write && setter != null)
+                getter = null;
+            if (!write && getter != null)
+                setter = null;
 
             if ((clazzInfo.ExposeSettings & ModClassExpose.Public) != 0)
             {
-                // One public accessor is enough. A public getter with a private setter passes,
-                // whichever accessor is later used.
+                // A public getter with a private setter passes for reads only.
                 if ((getter != null && getter.IsPublic) || (setter != null && setter.IsPublic))
                     passed = true;
             }

@@ -33,7 +33,7 @@ namespace UMod.Scripting.Magic.Resolve
             PropertyInfo method = PropertyOfThrow(info);            
             // The security check runs before CanRead and CanWrite, so a hidden property reports a
             // security error first.
-            ExposeResolver.ValidateExposedType(method);
+            ExposeResolver.ValidateExposedType(method, expectedType == MagicResolveType.PropertySet);
 
             switch (expectedType)
             {
