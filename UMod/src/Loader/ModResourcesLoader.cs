@@ -116,9 +116,8 @@ namespace UMod.Loader
 		/// </summary>
 		private IEnumerator LoadBundle(BundleLoader loader, byte[] rawBytes)
 		{
-			// Local to this routine. The field of the same name is unrelated.
 			var canExit = false;
-			var status = BundleStatus.NotLoaded;
+			var bundleStatus = BundleStatus.NotLoaded;
 
 			loader.LoadBundleFromBytes(rawBytes);
 
@@ -128,7 +127,7 @@ namespace UMod.Loader
 			loader.OnLoadEnd += (BundleStatus result) =>
 			{
 				canExit = true;
-				status = result;
+				bundleStatus = result;
 			};
 
 			while (!canExit)

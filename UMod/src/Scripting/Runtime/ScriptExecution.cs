@@ -57,7 +57,7 @@ namespace UMod.Scripting.Runtime
                 }
                 // Scripts added before Start are loaded by Start, and later ones load at once.
                 // Either way each gets OnModLoaded exactly once.
-                if (firstUpdate)
+                if (started)
                     SafeCallOnLoaded(proxy);
             }
         }
@@ -104,7 +104,7 @@ namespace UMod.Scripting.Runtime
                 SafeCallOnLoaded(behaviour);
             // This is set only after the start loop, so scripts added during it are not loaded
             // twice.
-            firstUpdate = true;
+            started = true;
         }
 
         public void Update()
@@ -189,6 +189,6 @@ namespace UMod.Scripting.Runtime
 
         private ModContext context;
         private HostContext hostContext;
-        private bool firstUpdate;
+        private bool started;
     }
 }

@@ -30,40 +30,40 @@ namespace UMod.Scripting.Magic.Resolve
 
         public object ResolveMember(MagicResolveType expectedType, MemberInfo info, object instance, params object[] values)
         {
-            PropertyInfo method = PropertyOfThrow(info);            
+            PropertyInfo property = PropertyOrThrow(info);            
             // The security check runs before CanRead and CanWrite, so a hidden property reports a
             // security error first.
-            ExposeResolver.ValidateExposedType(method, expectedType == MagicResolveType.PropertySet);
+            ExposeResolver.ValidateExposedType(property, expectedType == MagicResolveType.PropertySet);
 
             switch (expectedType)
             {
                 case MagicResolveType.PropertyGet:
-                    if (!method.CanRead)
+                    if (!property.CanRead)
                         throw new ModReflectionException("Expected property to have getter");
                     // No index arguments are passed, so indexed properties cannot be read through
                     // this.
-                    return method.GetValue(instance, null);
+                    return property.GetValue(instance, null);
                 case MagicResolveType.PropertySet:
-                    if (!method.CanWrite)
+                    if (!property.CanWrite)
                         throw new ModReflectionException("Expected property to have setter");
                     // Only the first value is written and the rest are ignored. A null first value
                     // is allowed.
                     object value = ValueOrThrow(values);
-                    method.SetValue(instance, value, null);
+                    property.SetValue(instance, value, null);
                     return null;
             }
             // Resolve types other than property get and set return null.
             return null;
         }
 
-        private PropertyInfo PropertyOfThrow(MemberInfo info)
+        private PropertyInfo PropertyOrThrow(MemberInfo info)
         {
             if (info == null)
                 throw new ModReflectionException("Expected valid member info");
-            PropertyInfo method = info as PropertyInfo;
+            PropertyInfo property = info as PropertyInfo;
             if (!(info is PropertyInfo))
                 throw new ModReflectionException("Expected member as property");
-            return method;
+            return property;
         }
 
         private object ValueOrThrow(object[] values)
