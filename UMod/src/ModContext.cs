@@ -4,7 +4,6 @@ using UMod.Interface;
 using UMod.Scripting;
 using UMod.Scripting.Security;
 using UMod.Shared;
-using UnityEngine;
 
 namespace UMod
 {
@@ -128,9 +127,7 @@ namespace UMod
         /// </summary>
         public void InitializeAssets()
         {
-            AssetBundle binary = resources.Assets;
-            string relativePath = resources.RelativePath;
-            assets = new AssetHandler(binary, relativePath);
+            assets = new AssetHandler(resources.Assets, resources.RelativePath);
         }
 
         /// <summary>

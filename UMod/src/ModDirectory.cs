@@ -94,7 +94,6 @@ namespace UMod
             // Folder existence alone does not count; GetMod must also read a descriptor for the
             // mod to be installed.
             ValidateDirectory();
-            string path = Path.Combine(DirectoryLocation, name);
 
             if (string.IsNullOrEmpty(version))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UMod.Assets;
 
 namespace UMod.Assets
 {
@@ -64,9 +63,6 @@ namespace UMod.Assets
 
 				modAssets[i] = new ModAsset(bundle, i, fullName, relativeName);
 			}
-
-			// The result is discarded, so this has no effect on the stored assets.
-			FindAllInFolder("sub");
 		}
 
 		/// <summary>
@@ -552,7 +548,7 @@ namespace UMod.Assets
 	/// </summary>
 	internal sealed class AssetTracker
 	{
-		private readonly List<Shared.ModObjectIdentity> trackedObjects = new List<UMod.Shared.ModObjectIdentity>();
+		private readonly List<Shared.ModObjectIdentity> trackedObjects = new List<Shared.ModObjectIdentity>();
 
 		#region Main
 

@@ -36,7 +36,7 @@ namespace UMod.Download
 
 			// ProgressPercentage runs from 0 to 100 and is mapped to 0–1. The speed is the
 			// windowed average.
-			ModEvent.Invoke<float, DownloadSpeed>(OnDownloadProgress, (float)currentProgress / 100f, downloadSpeed.MeasureAverage(currentBytes));
+			ModEvent.Invoke<float, DownloadSpeed>(OnDownloadProgress, currentProgress / 100f, downloadSpeed.MeasureAverage(currentBytes));
 		}
 
 		private void OnDownloadComplete(object sender, DownloadDataCompletedEventArgs args)

@@ -47,7 +47,7 @@ namespace UMod.Loader
 
 			// Each call adds another handler, so repeated Load calls on one instance accumulate
 			// subscribers.
-			infoLoader.OnLoadEnd += (ModLoadError status) => { error = status; }; ;
+			infoLoader.OnLoadEnd += (ModLoadError status) => { error = status; };
 
 			yield return StartCoroutine(infoLoader.Load(path, manager));
 			// Assigned even on failure, so ModInfo may hold a partly filled description.
