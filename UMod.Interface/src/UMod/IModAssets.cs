@@ -15,8 +15,8 @@ namespace UMod
       /// <summary>
       /// Each lookup comes in a name-or-path form and an integer ID form.
       /// </summary>
-      bool Exists(string nameOfPath);
-      bool Exists(int AssetID);
+      bool Exists(string nameOrPath);
+      bool Exists(int assetID);
       string[] FindAllNames();
       string[] FindAllRelativeNames();
       IModAsset[] FindAll();
@@ -46,11 +46,11 @@ namespace UMod
       void LoadAsync<T>(string nameOrPath, System.Action<T> callback) where T : UnityEngine.Object;
       void LoadAsync<T>(int assetID, System.Action<T> callback) where T : UnityEngine.Object;
       Object Instantiate(string nameOrPath);
-      Object Instantiate(string nameOfPath, Vector3 position, Quaternion rotation);
+      Object Instantiate(string nameOrPath, Vector3 position, Quaternion rotation);
       Object Instantiate(int assetID);
       Object Instantiate(int assetID, Vector3 position, Quaternion rotation);
       T Instantiate<T>(string nameOrPath) where T : UnityEngine.Object;
-      T Instantiate<T>(string nameOfPath, Vector3 position, Quaternion rotation) where T : UnityEngine.Object;
+      T Instantiate<T>(string nameOrPath, Vector3 position, Quaternion rotation) where T : UnityEngine.Object;
       T Instantiate<T>(int assetID) where T : UnityEngine.Object;
       T Instantiate<T>(int assetID, Vector3 position, Quaternion rotation) where T : UnityEngine.Object;
    }

@@ -74,9 +74,9 @@ namespace UMod.Assets
 			tracker.UnloadTracker();
 		}
 
-		public bool Exists(string nameOfPath)
+		public bool Exists(string nameOrPath)
 		{
-			return Find(nameOfPath) != null;
+			return Find(nameOrPath) != null;
 		}
 
 		public bool Exists(int assetID)
