@@ -1,6 +1,4 @@
 using System;
-using System.Security;
-using System.Security.Cryptography;
 using System.Collections.Generic;
 
 namespace UMod.Shared
@@ -65,10 +63,10 @@ namespace UMod.Shared
 	/// 	Cache<Predicate<byte>, NetworkFrame> incomingFrames
 	/// 	Cache<T>
 	/// </summary>
-	public sealed class Cache<TJ, T> : ICache<TJ, T> where T : class
+	public sealed class Cache<TKey, T> : ICache<TKey, T> where T : class
 	{
-		private Dictionary<TJ, T> cachedItems 		= new Dictionary<TJ, T>();
-		public T this[TJ key]
+		private Dictionary<TKey, T> cachedItems 		= new Dictionary<TKey, T>();
+		public T this[TKey key]
 		{
 			get 
 			{ 
@@ -76,12 +74,12 @@ namespace UMod.Shared
 			}
 		}
 		
-		public bool HasCachedItem(TJ key)
+		public bool HasCachedItem(TKey key)
 		{
 			return cachedItems.ContainsKey(key);
 		}
 		
-		public T FindCachedItem(TJ key)
+		public T FindCachedItem(TKey key)
 		{
 			if (HasCachedItem(key))
 				return cachedItems[key];
@@ -89,7 +87,7 @@ namespace UMod.Shared
 			return null;
 		}
 		
-		public void CacheItem(TJ key, T item)
+		public void CacheItem(TKey key, T item)
 		{
 			// Unlike the predicate cache, an existing key is overwritten with the new item rather
 			// than kept.
