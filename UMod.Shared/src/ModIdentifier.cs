@@ -92,7 +92,7 @@ namespace UMod.Shared
 				return false;
 			
 			ModIdentifier id = obj as ModIdentifier;
-			if (id == (ModIdentifier)null)
+			if (id == null)
 				return false;
 			
 			return Equals(id);

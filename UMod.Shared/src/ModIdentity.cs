@@ -97,9 +97,7 @@ namespace UMod.Shared
 				return false;
 			
 			ModIdentity id = obj as ModIdentity;
-			// The cast to ModIdentity makes the comparison use the overloaded operator, which
-			// handles null without recursing into Equals.
-			if (id == (ModIdentity)null)
+			if (id == null)
 				return false;
 			
 			return Equals(id);
